@@ -44,7 +44,7 @@ namespace e_NoteBook {
         }
         public int m_scrollbarValue = -1;
         public int m_btOpenMouseDownIndex = -1;
-        public EnbFileMru m_fileMru = new EnbFileMru("FileMru", 30);
+        public EnbMru m_fileMru = new EnbMru("FileMru", 30);
         public EnbCalendar m_calendar = new EnbCalendar("Software\\ixnoria\\e-NoteBook");
         public int m_split = 0;
         /// <summary>

@@ -1223,7 +1223,7 @@ namespace e_NoteBook
 
 			// A command-line file is opened. Otherwise the most recent file is reopened, if any.
 			if(arg!="")		// アーギュメントがあるなら、ファイルを読む
-				toolBarFileOpen_ClickSub(Path.GetDirectoryName(arg) + "\\" + Path.GetFileName(arg));
+				toolBarFileOpen_ClickSub(Path.GetFullPath(arg));
 			else			// なければ、MRUのトップを開く
 				toolBarMru_ClickSub();
 		}
@@ -1415,7 +1415,7 @@ namespace e_NoteBook
 					m_lbLine[i].ForeColor	= m_ar.m_lineInfo[i].m_green ? Color.Green : SystemColors.WindowText;
 
 					// ラベルのテキスト
-					string s	= m_ar.GetAt(arIndex).Substring(m_ar.m_prefixLength);
+					string s	= m_ar.GetAt(arIndex).Substring(Ar.m_prefixLength);
 					int lf		= s.IndexOf("\n");
 					if(lf >= 0)
 						s	= s.Substring(0, lf);
@@ -1492,7 +1492,7 @@ namespace e_NoteBook
 				// txLineのテキスト等を設定する
 				m_txLine.ForeColor	= m_ar.m_lineInfo[m_ar.m_txIndex].m_green ? Color.Green : SystemColors.WindowText;
 				int txArIndex		= m_ar.m_lineInfo[m_ar.m_txIndex].m_arIndex;
-				string txString		= m_ar.GetAt(txArIndex).Substring(m_ar.m_prefixLength);
+				string txString		= m_ar.GetAt(txArIndex).Substring(Ar.m_prefixLength);
 				// The editors are rewritten only when the item or its text has changed. Rewriting
 				// them on every paint would reset the caret and selection while the user types.
 				if(m_ar.m_arIndexSave != txArIndex  ||  m_ar.m_arTextSave != txString)
@@ -3221,9 +3221,9 @@ namespace e_NoteBook
 
 			// 区切り文字をチェック
 			IDataObject iData	= Clipboard.GetDataObject();
-			if(iData.GetDataPresent(DataFormats.Text))
+			if(iData.GetDataPresent(DataFormats.UnicodeText))
 			{
-				string s	= (string)iData.GetData(DataFormats.Text);
+				string s	= (string)iData.GetData(DataFormats.UnicodeText);
 				// Text containing '\x80' is refused, because that character is used as the file's
 				// item delimiter. Clipboard contents that are not text are also refused.
 				if(s.IndexOf('\x80') >= 0)
@@ -4138,9 +4138,9 @@ namespace e_NoteBook
 			string s	= m_ar.GetAt(nArIndex);	// 注意：'\n'が含まれている
 			// The flag prefix is kept and only the text after it is replaced. A string shorter
 			// than the prefix is reported and left unchanged.
-			if(s.Length >= m_ar.m_prefixLength)
+			if(s.Length >= Ar.m_prefixLength)
 			{
-				s	= s.Substring(0, m_ar.m_prefixLength);
+				s	= s.Substring(0, Ar.m_prefixLength);
 				s	+= m_txLine.Text;
 				m_ar.SetAtGrow(nArIndex, s);
 				// Recording the new text keeps Form1_Paint from treating this edit as a changed

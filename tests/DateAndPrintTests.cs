@@ -1,0 +1,86 @@
+using System;
+using System.Drawing.Printing;
+using System.IO;
+using System.Windows.Forms;
+using e_NoteBook;
+using Xunit;
+using static NoteBook.Tests.Program;
+
+namespace NoteBook.Tests {
+    public class DateAndPrintTests {
+        private static Form1 Open(params string[] items) {
+            return Start(WriteEnb(Path.Combine(Dir(), "d.enb"), items));
+        }
+
+        /// <summary>
+        /// Asserts that s is the current time in the format, taken on either side of a minute.
+        /// </summary>
+        private static void IsNow(string format, DateTime before, string s) {
+            Assert.Contains(s, new[] { before.ToString(format), DateTime.Now.ToString(format) });
+        }
+
+        [Fact]
+        public void F7PastesTheCurrentTimeInTheFormatLastChosenFromTheList() {
+            using (Modals m = new Modals()) {
+                Form1 f = Open("0 a");
+                Ar ar = Ar(f);
+                Paint(f);
+                RichTextBox line = Get<RichTextBox>(f, "m_txLine");
+                line.Text = "";
+                DateTime before = DateTime.Now;
+                Key(f, Keys.F7);
+                IsNow("f", before, line.Text);
+                Menu(f, "contextMenuCalendar_Popup");
+                string[] formats = { "f", "g", "D", "d", "T", "t" };
+                Assert.Equal(EnbCalendar.m_maxUb, ar.m_calendar.GetUpperBound());
+                for (int i = 0; i <= EnbCalendar.m_maxUb; i++)
+                    IsNow(formats[i], before, ar.m_calendar.GetAt(i));
+                line.Text = "";
+                Menu(f, "menuItemFileCalendar_Click", Get<MenuItem[]>(f, "menuItemFileCalendar")[3]);
+                IsNow("d", before, line.Text);
+                line.Text = "";
+                Key(f, Keys.F7);
+                IsNow("d", before, line.Text);
+                Menu(f, "contextMenuCalendar_Popup");
+                IsNow("f", before, ar.m_calendar.GetAt(1));
+                Assert.Empty(m.m_texts);
+            }
+        }
+
+        [Fact]
+        public void TheMonthCalendarPastesTheChosenDateInTheHeading() {
+            using (Modals m = new Modals()) {
+                Form1 f = Open("0 a");
+                Paint(f);
+                RichTextBox line = Get<RichTextBox>(f, "m_txLine");
+                line.Text = "";
+                Menu(f, "menuItemTxLineDateTime_Click");
+                MonthCalendar calendar = Get<MonthCalendar>(f, "monthCalendar1");
+                calendar.SetDate(new DateTime(2024, 1, 1));
+                Call(f, "monthCalendar1_DateSelected", null, null);
+                Assert.Equal("2024年1月1日 月曜日", line.Text);
+                Assert.Empty(m.m_texts);
+            }
+        }
+
+        [Fact]
+        public void PrintNumbersTheHeadingsAndLaysOutContentsAndTextPages() {
+            using (Modals m = new Modals()) {
+                Ar ar = Ar(Open("0 章1", "1 節", "1 項", "0 章2"));
+                ar.ArToPrintArray(true);
+                Assert.Equal("1  章1", ar.m_printArray.ReadLine());
+                Assert.Equal("     1.1  節", ar.m_printArray.ReadLine());
+                Assert.Equal("     1.2  項", ar.m_printArray.ReadLine());
+                Assert.Equal("2  章2", ar.m_printArray.ReadLine());
+                ar.ArToPrintArray(false);
+                EnbTextPrintDocument document = new EnbTextPrintDocument(ar.m_fileName,
+                    ar.m_printArray, ar.m_printFont, true, false, false);
+                PreviewPrintController preview = new PreviewPrintController();
+                document.PrintController = preview;
+                document.Print();
+                Assert.Equal(2, preview.GetPreviewPageInfo().Length);
+                Assert.Empty(m.m_texts);
+            }
+        }
+    }
+}
