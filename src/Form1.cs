@@ -2242,7 +2242,7 @@ namespace e_NoteBook
 			}
 
 			// paste
-			IDataObject data				= Clipboard.GetDataObject();
+			IDataObject data				= Clipboard.GetDataObject() ?? new DataObject();	// Mono returns null for an empty clipboard
 			// The paste menu is enabled only when the clipboard holds this program's own item
 			// format.
 			EnbMyNewObject oMyNewObject	= (EnbMyNewObject) data.GetData(myFormat.Name);
@@ -2322,7 +2322,7 @@ namespace e_NoteBook
 
 		private void menuItemBtOpenPaste_Click(object sender, System.EventArgs e)
 		{
-			IDataObject iData				= Clipboard.GetDataObject();
+			IDataObject iData				= Clipboard.GetDataObject() ?? new DataObject();	// Mono returns null for an empty clipboard
 			EnbMyNewObject oMyNewObject	= (EnbMyNewObject) iData.GetData(myFormat.Name);
 			if(oMyNewObject == null)
 				return;
@@ -3220,7 +3220,7 @@ namespace e_NoteBook
 			string CAPTION	= "貼り付け";
 
 			// 区切り文字をチェック
-			IDataObject iData	= Clipboard.GetDataObject();
+			IDataObject iData	= Clipboard.GetDataObject() ?? new DataObject();	// Mono returns null for an empty clipboard
 			if(iData.GetDataPresent(DataFormats.UnicodeText))
 			{
 				string s	= (string)iData.GetData(DataFormats.UnicodeText);
@@ -3494,8 +3494,9 @@ namespace e_NoteBook
 				if(printDialog1.ShowDialog() == DialogResult.OK)
 				{
 					// If more copies are asked for than the printer allows, the message is shown
-					// and nothing is printed.
-					if(printDialog1.PrinterSettings.Copies > printDialog1.PrinterSettings.MaximumCopies)
+					// and nothing is printed. Mono never reads the limit and leaves it at 0.
+					if(printDialog1.PrinterSettings.MaximumCopies > 0
+						&& printDialog1.PrinterSettings.Copies > printDialog1.PrinterSettings.MaximumCopies)
 					{
 						MessageBox.Show("このプリンタでは、指定された部数を印刷できません。" +
 							"\r\n部数は最大" + printDialog1.PrinterSettings.MaximumCopies.ToString() +
@@ -3595,7 +3596,7 @@ namespace e_NoteBook
 					||  e.KeyCode==Keys.Home  ||  e.KeyCode==Keys.End  ||  e.KeyCode==Keys.Prior
 					||  e.KeyCode==Keys.Next)
 				{
-					e.Handled = true;
+					e.SuppressKeyPress = true;	// also keeps Mono from typing the Return into the heading
 
 					// 画面再表示で処理が間に合わないで処理が残存するのを防ぐ
 					if(IsPaintDelay())

@@ -82,5 +82,16 @@ namespace NoteBook.Tests {
                 Assert.Empty(m.m_texts);
             }
         }
+
+        [Fact]
+        public void PrintSendsTheOutlineToThePrinter() {
+            using (Modals m = new Modals(DialogResult.OK, delegate(Form dialog) {
+                dialog.DialogResult = DialogResult.OK;
+            })) {
+                Form1 f = Open("0 章1", "1 節");
+                Menu(f, "menuItemPrintPrint_Click");
+                Assert.Empty(m.m_texts);
+            }
+        }
     }
 }

@@ -51,6 +51,10 @@ namespace NoteBook.Tests {
             using (Modals m = new Modals()) {
                 Form1 f = Open("0 p", "1 c", "0 q", "0 r");
                 Label[] bt = Get<Label[]>(f, "m_btOpen");
+                Clipboard.Clear();
+                RightClick(f, "q");
+                Menu(f, "contextMenuBtOpen_Popup");
+                Assert.False(Get<ToolStripMenuItem>(f, "menuItemBtOpenPaste").Enabled);
                 RightClick(f, "q");
                 Call(f, "m_btOpen_DragDrop", bt[Row(f, "p")], null);
                 Assert.Equal("0 q|0 p|1 c|0 r|", Outline(Ar(f)));

@@ -11,14 +11,18 @@ using Xunit;
 
 namespace NoteBook.Tests {
     /// <summary>
-    /// Builds Form1 as Main does, in a fresh HOME (the registry lives under it), and reaches its
-    /// private handlers and fields the way its own events do.
+    /// Builds Form1 as Main does, with a fresh registry, and reaches its private handlers and
+    /// fields the way its own events do.
     /// </summary>
     static class Program {
+        /// <summary>
+        /// Mono keeps the current user's registry under $HOME/.mono/registry, but reads HOME once
+        /// at start; the folder is set where Mono's registry keeps it, before its first use.
+        /// </summary>
         static Program() {
-            string home = Path.Combine(Path.GetTempPath(), "enb-home-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(home);
-            Environment.SetEnvironmentVariable("HOME", home);
+            string store = Path.Combine(Dir(), ".mono", "registry");
+            typeof(Microsoft.Win32.Registry).Assembly.GetType("Microsoft.Win32.KeyHandler")
+                .GetField("user_store", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, store);
         }
 
         public static string Dir() {
