@@ -2960,7 +2960,8 @@ namespace e_NoteBook
 		private void menuItemLink_Click(object sender, System.EventArgs e)
 		{
 			// 注意：openFileDialogLink.FileName が空文字列だと暴走する。
-			if( ! m_txText.Focused)
+			// m_bFocusTxText, not Focused: under Mono the open menu holds the focus.
+			if( ! m_ar.m_bFocusTxText)
 				MessageBox.Show("本文にフォーカスを移してやり直してください。", "ハイパーリンクを貼り付け");
 			else
 			{
@@ -2987,7 +2988,7 @@ namespace e_NoteBook
 
 		private void menuItemNikki_Click(object sender, System.EventArgs e)
 		{
-			if(m_txText.Focused)
+			if(m_ar.m_bFocusTxText)
 				MessageBox.Show("目次にフォーカスを移してやり直してください。", "日記帳を貼り付け");
 			else
 			{
@@ -3207,7 +3208,8 @@ namespace e_NoteBook
 			if(IsValidClipboardData(true) == false)
 				return;
 
-			if(m_txText.Focused)
+			// m_bFocusTxText, not Focused: under Mono a toolbar click takes the focus.
+			if(m_ar.m_bFocusTxText)
 				// 本文
 				m_txText.Paste();
 			else if(m_ar.m_txIndex>=0  &&  m_ar.m_txIndex<=m_ar.m_txLineUb)

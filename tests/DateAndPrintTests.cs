@@ -20,7 +20,7 @@ namespace NoteBook.Tests {
         }
 
         [Fact]
-        public void F7PastesTheCurrentTimeInTheFormatLastChosenFromTheList() {
+        public void F7AndTheListPasteTheCurrentTimeInTheFormatLastChosenAtTheFocusedEditor() {
             using (Modals m = new Modals()) {
                 Form1 f = Open("0 a");
                 Ar ar = Ar(f);
@@ -43,6 +43,12 @@ namespace NoteBook.Tests {
                 IsNow("d", before, line.Text);
                 Menu(f, "contextMenuCalendar_Popup");
                 IsNow("f", before, ar.m_calendar.GetAt(1));
+                RichTextBox text = Get<RichTextBox>(f, "m_txText");
+                Call(f, "m_txText_MouseDown", text, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
+                text.Text = "x";
+                text.Select(1, 0);
+                Menu(f, "menuItemFileCalendar_Click", Get<MenuItem[]>(f, "menuItemFileCalendar")[1]);
+                IsNow("f", before, text.Text.Substring(1));
                 Assert.Empty(m.m_texts);
             }
         }
