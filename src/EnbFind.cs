@@ -91,20 +91,10 @@ namespace e_NoteBook {
             m_form1.Invalidate();
         }
 
-        /// <summary>
-        /// Selects the next place after the body's selection where the find text stands.
-        /// </summary>
         public void buttonFindTextSub() {
             string s = FindText();
-            if (s == "")
-                return;
-            int start = m_txText.SelectionStart + m_txText.SelectionLength;
-            int index = m_txText.Find(s, start, FindOptions());
-            // Mono's Find does not select what it finds.
-            if (index >= 0)
-                m_txText.Select(index, s.Length);
-            else
-                MessageBox.Show("「" + s + "」は見つかりません。", "本文を検索");
+            if (s != "")
+                FindNext(s);
         }
 
         /// <summary>
@@ -124,7 +114,20 @@ namespace e_NoteBook {
                 }
                 m_txText.SelectedText = sReplace;
             }
-            buttonFindTextSub();
+            FindNext(s);
+        }
+
+        /// <summary>
+        /// Selects the next place after the body's selection where the text stands.
+        /// </summary>
+        private void FindNext(string s) {
+            int start = m_txText.SelectionStart + m_txText.SelectionLength;
+            int index = m_txText.Find(s, start, FindOptions());
+            // Mono's Find does not select what it finds.
+            if (index >= 0)
+                m_txText.Select(index, s.Length);
+            else
+                MessageBox.Show("「" + s + "」は見つかりません。", "本文を検索");
         }
 
         public void buttonResetSub() {

@@ -28,7 +28,7 @@ namespace e_NoteBook {
             Controls.AddRange(new Control[] { numericUpDown1, labelYear, buttonOK, buttonCancel });
             AcceptButton = buttonOK;
             CancelButton = buttonCancel;
-            ClientSize = new Size(184, 80);
+            ClientSize = new Size(240, 80);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;
             MinimizeBox = false;

@@ -3223,7 +3223,7 @@ namespace e_NoteBook
 
 			// 区切り文字をチェック
 			IDataObject iData	= Clipboard.GetDataObject() ?? new DataObject();	// Mono returns null for an empty clipboard
-			if(iData.GetDataPresent(DataFormats.UnicodeText))
+			if(iData.GetDataPresent(DataFormats.UnicodeText))	// Mono's Text turns non-ASCII into '?'
 			{
 				string s	= (string)iData.GetData(DataFormats.UnicodeText);
 				// Text containing '\x80' is refused, because that character is used as the file's
@@ -3371,7 +3371,7 @@ namespace e_NoteBook
 		private void toolBarFind_ClickSub()
 		{
 			// 選択されているならデフォルト文字列にしておく
-			if(m_txLine.Focused)
+			if( ! m_ar.m_bFocusTxText)
 				SetComboBoxFind(m_txLine);
 			else
 				SetComboBoxFind(m_txText);
