@@ -11,7 +11,7 @@ if ! pgrep -x cupsd >/dev/null; then
     cupsd
 fi
 for i in $(seq 1 30); do
-    lpstat -r >/dev/null 2>&1 && break
+    LANG=C lpstat -r 2>/dev/null | grep -q "scheduler is running" && break
     sleep 1
 done
 if ! lpstat -p PDF >/dev/null 2>&1; then
