@@ -8,10 +8,6 @@ using static NoteBook.Tests.Program;
 
 namespace NoteBook.Tests {
     public class DateAndPrintTests {
-        private static Form1 Open(params string[] items) {
-            return Start(WriteEnb(Path.Combine(Dir(), "d.enb"), items));
-        }
-
         /// <summary>
         /// Asserts that s is the current time in the format, taken on either side of a minute.
         /// </summary>

@@ -8,10 +8,6 @@ using static NoteBook.Tests.Program;
 
 namespace NoteBook.Tests {
     public class OutlineTests {
-        private static Form1 Open(params string[] items) {
-            return Start(WriteEnb(Path.Combine(Dir(), "o.enb"), items));
-        }
-
         [Fact]
         public void ReturnAddsAnItemAfterTheCurrentOneAndTypingFillsIt() {
             using (Modals m = new Modals()) {

@@ -58,6 +58,13 @@ namespace NoteBook.Tests {
             return form;
         }
 
+        /// <summary>
+        /// Form1 started on an outline file of these items.
+        /// </summary>
+        public static Form1 Open(params string[] items) {
+            return Start(WriteEnb(Path.Combine(Dir(), "o.enb"), items));
+        }
+
         public static Ar Ar(Form1 form) {
             return Get<Ar>(form, "m_ar");
         }
