@@ -5,7 +5,7 @@
 # cupsd where it is not running and makes PDF the default queue.
 set -e
 if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ]; then
-    apt-get install -y -q cups printer-driver-cups-pdf
+    apt-get update -q && apt-get install -y -q cups printer-driver-cups-pdf
 fi
 if ! pgrep -x cupsd >/dev/null; then
     cupsd
