@@ -7,11 +7,14 @@ set -e
 if ! command -v cupsd >/dev/null || [ ! -e /usr/lib/cups/backend/cups-pdf ]; then
     apt-get update -q && apt-get install -y -q cups printer-driver-cups-pdf
 fi
-if ! pgrep -x cupsd >/dev/null; then
+running() {
+    LANG=C lpstat -r 2>/dev/null | grep -q "scheduler is running"
+}
+if ! running; then
     cupsd
 fi
 for i in $(seq 1 30); do
-    LANG=C lpstat -r 2>/dev/null | grep -q "scheduler is running" && break
+    running && break
     sleep 1
 done
 if ! lpstat -p PDF >/dev/null 2>&1; then
