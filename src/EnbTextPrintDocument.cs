@@ -450,6 +450,7 @@ namespace e_NoteBook {
             m_bHeaderPrinted = true;
             Graphics cGrfx = ev.Graphics;
             StringFormat cTabFormat = new StringFormat(m_tabFormat);
+            cTabFormat.FormatFlags |= StringFormatFlags.NoClip; // 一行の高さで切られないように
             RectangleF rcfDraw
                 = new RectangleF(ev.MarginBounds.Left, ev.MarginBounds.Top,
                                  (float)ev.MarginBounds.Width, m_font.GetHeight(ev.Graphics));
@@ -502,6 +503,7 @@ namespace e_NoteBook {
             }
             Graphics cGrfx = ev.Graphics;
             StringFormat cTabFormat = new StringFormat(m_tabFormat);
+            cTabFormat.FormatFlags |= StringFormatFlags.NoClip; // 一行の高さで切られないように
             RectangleF rcLayout
                 = new RectangleF(ev.MarginBounds.Left, yStartPos,
                                  (float)ev.MarginBounds.Width, cTitleFont.GetHeight(ev.Graphics));

@@ -1063,12 +1063,13 @@ namespace e_NoteBook
 			this.KeyPreview = true;
 			this.MinimumSize = new System.Drawing.Size(500, 400);
 			this.Name = "Form1";
-			this.StartPosition = System.Windows.Forms.FormStartPosition.CenterScreen;
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.Text = "Form1";
 			this.Paint += new System.Windows.Forms.PaintEventHandler(this.Form1_Paint);
 			this.SizeChanged += new System.EventHandler(this.Form1_SizeChanged);
 			this.Activated += new System.EventHandler(this.Form1_Activated);
 			this.KeyDown += new KeyEventHandler(this.Form1_KeyDown);
+			this.FormClosing += new FormClosingEventHandler(this.Form1_FormClosing);
 			this.panel1.ResumeLayout(false);
 			this.contextMenuTxText.ResumeLayout(false);
 			this.contextMenuTxLine.ResumeLayout(false);
@@ -1572,24 +1573,40 @@ namespace e_NoteBook
 			this.Invalidate();
 		}
 
+		/*
+		 * The save prompt and the registry write happen once, before the window closes: the close
+		 * box and Alt+F4 ask in Form1_FormClosing, toolbar Exit asks in Dispose. If the user
+		 * cancels the save prompt, this returns false and the form stays open.
+		 */
+		private bool SaveAndPutRegistry()
+		{
+			if(m_ar.m_bDisposed == false)
+			{
+				// 変更されていて、「OK」が押されて、名前がつけられなかったならファイルは閉じない。
+				if( ! SaveIfModified())
+					return false;
+
+				// レジストリの書き換え
+				PutRegistryValues();
+
+				// m_bDisposedをオンにする
+				m_ar.m_bDisposed	= true;
+			}
+			return true;
+		}
+
+		private void Form1_FormClosing(object sender, FormClosingEventArgs e)
+		{
+			e.Cancel	= ! SaveAndPutRegistry();
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			try
 			{
-				// The save prompt and the registry write happen once. If the user cancels the save
-				// prompt, this returns before base.Dispose and the form stays open.
-				if(m_ar.m_bDisposed == false)
-				{
-					// 変更されていて、「OK」が押されて、名前がつけられなかったならファイルは閉じない。
-					if( ! SaveIfModified())
-						return;
-
-					// レジストリの書き換え
-					PutRegistryValues();
-
-					// m_bDisposedをオンにする
-					m_ar.m_bDisposed	= true;
-				}
+				// If the user cancels the save prompt, this returns before base.Dispose.
+				if( ! SaveAndPutRegistry())
+					return;
 
 				if( disposing )
 				{
@@ -1597,6 +1614,8 @@ namespace e_NoteBook
 					{
 						components.Dispose();
 					}
+					// The version dialog is disposed with the form, not left to Mono's finalizer.
+					m_ar.m_EnbVersion.Dispose();
 				}
 				base.Dispose( disposing );
 			}
@@ -2755,11 +2774,9 @@ namespace e_NoteBook
 				if(storedPageSettings == null)
 					storedPageSettings	= new PageSettings();
 				psd.PageSettings	= storedPageSettings;
-				if(psd.ShowDialog() == System.Windows.Forms.DialogResult.OK)
-				{
-					// Margins プロパティは、常に hundredths-of-an-inch 単位なので mm に変換しておく
-					storedPageSettings.Margins	= PrinterUnitConvert.Convert(storedPageSettings.Margins, System.Drawing.Printing.PrinterUnit.Display, System.Drawing.Printing.PrinterUnit.TenthsOfAMillimeter);
-				}
+				// Margins プロパティは常に hundredths-of-an-inch 単位。EnableMetric でダイアログが mm と換算する
+				psd.EnableMetric	= true;
+				psd.ShowDialog();
 			}
 			catch(Exception ex)
 			{
@@ -3047,7 +3064,13 @@ namespace e_NoteBook
 				}
 				if(MessageBox.Show(this, s + "\r\n\r\nを開きます。よろしいですか？", "ハイパーリンク",
 					MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
-					Process.Start(s);
+				{
+					// Mono の Process.Start はリンクを開かないので、デスクトップの xdg-open に渡す
+					if(Environment.OSVersion.Platform == PlatformID.Unix)
+						Process.Start("xdg-open", "\"" + s + "\"");
+					else
+						Process.Start(s);
+				}
 				else
 					bRet = false;
 			}
@@ -3436,7 +3459,8 @@ namespace e_NoteBook
 			fontDialog1.AllowVerticalFonts	= false;
 			fontDialog1.MaxSize			= 16;
 			fontDialog1.Font			= m_ar.m_font;
-			fontDialog1.ShowDialog();
+			if(fontDialog1.ShowDialog() != DialogResult.OK)
+				return;
 
 			m_ar.m_font					= fontDialog1.Font;
 			ApplyFontSub();
@@ -3824,7 +3848,10 @@ namespace e_NoteBook
 				if(e.KeyCode == Keys.B)
 					toolBarBackup_ClickSub();
 				else if(e.KeyCode == Keys.M)
+				{
+					e.SuppressKeyPress = true;	// Ctrl+M is a Return: Mono would type it into the heading
 					toolBarMru_ClickSub();
+				}
 				else if(e.KeyCode == Keys.N)
 					toolBarFileNew_ClickSub();
 				else if(e.KeyCode == Keys.O)
