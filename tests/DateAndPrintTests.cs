@@ -1,6 +1,9 @@
 using System;
+using System.Diagnostics;
 using System.Drawing.Printing;
 using System.IO;
+using System.Text.RegularExpressions;
+using System.Threading;
 using System.Windows.Forms;
 using e_NoteBook;
 using Xunit;
@@ -86,14 +89,57 @@ namespace NoteBook.Tests {
         }
 
         [Fact]
-        public void PrintSendsTheOutlineToThePrinter() {
+        public void PageSetupOkWithoutAChangeKeepsTheMargins() {
+            using (Modals m = new Modals(DialogResult.OK, delegate(Form dialog) {
+                Press(dialog, "OK");
+            })) {
+                Form1 f = Start("");
+                PageSettings settings = Get<PageSettings>(f, "storedPageSettings");
+                settings.Margins = new Margins(157, 98, 98, 98);
+                Menu(f, "menuItemPrintPageSetup_Click");
+                Assert.Equal(new Margins(157, 98, 98, 98), settings.Margins);
+                Assert.Empty(m.m_texts);
+            }
+        }
+
+        /// <summary>
+        /// The text of the first PDF that the printer stand-in (cups-pdf) writes into its output
+        /// folder and that is not among those already there.
+        /// </summary>
+        private static string[] PrintedLines(string folder, string[] before) {
+            for (int i = 0; i < 600; i++) {
+                foreach (string pdf in Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf") : new string[0]) {
+                    if (Array.IndexOf(before, pdf) >= 0)
+                        continue;
+                    ProcessStartInfo info = new ProcessStartInfo("pdftotext", "\"" + pdf + "\" -");
+                    info.UseShellExecute = false;
+                    info.RedirectStandardOutput = true;
+                    info.StandardOutputEncoding = System.Text.Encoding.UTF8;
+                    string text = Process.Start(info).StandardOutput.ReadToEnd();
+                    if (text.Contains("\f"))
+                        return Array.ConvertAll(text.Split('\n', '\f'), l => Regex.Replace(l.Trim(), @"\s+", " "));
+                }
+                Thread.Sleep(100);
+            }
+            throw new TimeoutException(folder);
+        }
+
+        [Fact]
+        public void PrintSendsTheOutlineWithItsNumberedHeadingsToThePrinter() {
+            string conf = Array.Find(File.ReadAllLines("/etc/cups/cups-pdf.conf"), l => l.StartsWith("Out "));
+            string folder = conf.Substring(4).Trim().Replace("${HOME}", Environment.GetEnvironmentVariable("HOME"));
+            string[] before = Directory.Exists(folder) ? Directory.GetFiles(folder, "*.pdf") : new string[0];
             using (Modals m = new Modals(DialogResult.OK, delegate(Form dialog) {
                 dialog.DialogResult = DialogResult.OK;
             })) {
-                Form1 f = Open("0 章1", "1 節");
+                Form1 f = Open("0 章1\r\n本文", "1 節\r\n節の本文");
                 Menu(f, "menuItemPrintPrint_Click");
                 Assert.Empty(m.m_texts);
             }
+            string[] lines = PrintedLines(folder, before);
+            Assert.Contains("1 章1", lines);
+            Assert.Contains("1.1 節", lines);
+            Assert.Contains("節の本文", lines);
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
 using e_NoteBook;
@@ -94,6 +95,39 @@ namespace NoteBook.Tests {
         }
 
         [Fact]
+        public void ClosingTheWindowAsksOnceCancelKeepsItOpenAndTheNextStartTakesItsPlace() {
+            string path = WriteEnb(Path.Combine(Dir(), "c.enb"), "0 c");
+            try {
+                using (Modals m = new Modals(DialogResult.Cancel)) {
+                    Form1 f = Start(path);
+                    bool closed = false;
+                    f.FormClosed += delegate { closed = true; };
+                    f.Show();
+                    f.Bounds = new Rectangle(20, 30, 520, 420);
+                    Paint(f);
+                    Get<RichTextBox>(f, "m_txLine").Text = "d";
+                    f.Close();
+                    Assert.False(closed);
+                    Assert.Equal("0 d|", Outline(Ar(f)));
+                    m.m_answer = DialogResult.No;
+                    f.Close();
+                    Assert.True(closed);
+                    Ar(f).ResetFileLock();
+                    Assert.Equal(2, m.m_texts.Count);
+                    Assert.Contains("\r\nc", File.ReadAllText(path));
+                    Form1 next = Start("");
+                    Assert.Equal(path, Ar(next).m_fileName);
+                    next.Show();
+                    Assert.Equal(new Rectangle(20, 30, 520, 420), next.Bounds);
+                    next.Close();
+                    Assert.Equal(2, m.m_texts.Count);
+                }
+            } finally {
+                Registry.CurrentUser.DeleteSubKeyTree(Form1.m_registryName);
+            }
+        }
+
+        [Fact]
         public void SaveWritesTheTypedHeadingAndKeepsThePreviousContentsAsNb() {
             string dir = Dir();
             string path = WriteEnb(Path.Combine(dir, "s.enb"), "0 old");
@@ -161,26 +195,32 @@ namespace NoteBook.Tests {
             string old = WriteEnb(Path.Combine(dir, "old.enb"), "0 old");
             File.SetLastWriteTime(old, DateTime.Now.AddDays(-40));
             string fresh = WriteEnb(Path.Combine(dir, "fresh.enb"), "0 fresh");
-            using (Modals m = new Modals(DialogResult.OK, delegate(Form dialog) {
-                EnbVersion v = (EnbVersion)dialog;
-                v.textBoxUserId.Text = "user";
-                v.textBoxPassword.Text = "12345";
-                v.DialogResult = DialogResult.OK;
-            })) {
-                Form1 f = Start("");
-                Ar ar = Ar(f);
-                Menu(f, "menuItemHelpVersion_Click");
-                Assert.Equal(Form1.m_productName, ar.m_EnbVersion.labelProductName.Text);
-                Assert.Contains("ライセンスキーが正しくありません", m.Texts());
-                Assert.Equal("", ar.m_EnbVersion.textBoxUserId.Text);
-                Assert.Equal("", ar.m_EnbVersion.textBoxPassword.Text);
+            try {
+                using (Modals m = new Modals(DialogResult.OK, delegate(Form dialog) {
+                    EnbVersion v = (EnbVersion)dialog;
+                    v.textBoxUserId.Text = "user";
+                    v.textBoxPassword.Text = "12345";
+                    v.DialogResult = DialogResult.OK;
+                })) {
+                    Form1 f = Start("");
+                    Ar ar = Ar(f);
+                    Menu(f, "menuItemHelpVersion_Click");
+                    Assert.Equal(Form1.m_productName, ar.m_EnbVersion.labelProductName.Text);
+                    Assert.Contains("ライセンスキーが正しくありません", m.Texts());
+                    Assert.Equal("", ar.m_EnbVersion.textBoxUserId.Text);
+                    Assert.Equal("", ar.m_EnbVersion.textBoxPassword.Text);
 
-                Assert.False(ar.ReadFile(old));
-                Assert.Contains("ライセンスキーを入力してください", m.m_texts[m.m_texts.Count - 1]);
-                ar.m_startDate = DateTime.Now.AddDays(-40);
-                Assert.False(ar.ReadFile(fresh));
-                ar.m_startDate = DateTime.Now;
-                Assert.True(ar.ReadFile(fresh));
+                    Assert.False(ar.ReadFile(old));
+                    Assert.Contains("ライセンスキーを入力してください", m.m_texts[m.m_texts.Count - 1]);
+                    ar.m_startDate = DateTime.Now.AddDays(-40);
+                    Assert.False(ar.ReadFile(fresh));
+                    ar.m_startDate = DateTime.Now;
+                    Assert.True(ar.ReadFile(fresh));
+                    Call(f, "toolBarExit_ClickSub");
+                    Assert.True(ar.m_EnbVersion.IsDisposed);
+                }
+            } finally {
+                Registry.CurrentUser.DeleteSubKeyTree(Form1.m_registryName);
             }
         }
     }

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Threading;
 using System.Windows.Forms;
@@ -138,6 +139,53 @@ namespace NoteBook.Tests {
                 Key(f, Keys.F10);
                 Assert.True(ar.m_bFocusTxText);
                 Assert.Empty(m.m_texts);
+            }
+        }
+
+        [Fact]
+        public void TheScreenFontChosenIsTakenOnOkOnly() {
+            string button = "Cancel", current = null, chosen = null;
+            using (Modals m = new Modals(DialogResult.OK, delegate(Form dialog) {
+                ListBox names = Find<ListBox>(dialog, l => l.Items.Contains(current));
+                names.SelectedIndex = (names.SelectedIndex + 1) % names.Items.Count;
+                chosen = (string)names.SelectedItem;
+                Press(dialog, button);
+            })) {
+                Form1 f = Start("");
+                Font before = Ar(f).m_font;
+                current = before.Name;
+                Call(f, "toolBarFont_ClickSub");
+                Assert.Same(before, Ar(f).m_font);
+                button = "OK";
+                Call(f, "toolBarFont_ClickSub");
+                Assert.Equal(chosen, Ar(f).m_font.Name);
+                Assert.Same(Ar(f).m_font, Get<RichTextBox>(f, "m_txText").Font);
+                Assert.Empty(m.m_texts);
+            }
+        }
+
+        [Fact]
+        public void AClickedLinkIsHandedToXdgOpenOnlyWhenTheUserAgrees() {
+            string dir = Dir(), log = Path.Combine(dir, "log"), path = Environment.GetEnvironmentVariable("PATH");
+            File.WriteAllText(Path.Combine(dir, "xdg-open"), "#!/bin/sh\necho \"$#:$1\" >> " + log + "\n");
+            System.Diagnostics.Process.Start("chmod", "+x " + Path.Combine(dir, "xdg-open")).WaitForExit();
+            Environment.SetEnvironmentVariable("PATH", dir + ":" + path);
+            try {
+                using (Modals m = new Modals(DialogResult.No)) {
+                    Form1 f = Start("");
+                    Assert.False((bool)Call(f, "Link", "http://localhost/x"));
+                    m.m_answer = DialogResult.Yes;
+                    Assert.True((bool)Call(f, "Link", "file:///tmp/my*doc.txt"));
+                    Assert.True((bool)Call(f, "Link", "http://localhost/y"));
+                    for (int i = 0; i < 100 && (!File.Exists(log) || File.ReadAllLines(log).Length < 2); i++)
+                        Thread.Sleep(50);
+                    string[] lines = File.ReadAllLines(log);
+                    Array.Sort(lines);
+                    Assert.Equal(new[] { "1:file:///tmp/my doc.txt", "1:http://localhost/y" }, lines);
+                    Assert.Equal(3, m.m_texts.Count);
+                }
+            } finally {
+                Environment.SetEnvironmentVariable("PATH", path);
             }
         }
 

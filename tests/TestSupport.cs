@@ -105,6 +105,25 @@ namespace NoteBook.Tests {
             Call(form, "CommonTextKeyDown", new KeyEventArgs(key));
         }
 
+        /// <summary>
+        /// Presses the button of a framework dialog that bears this text.
+        /// </summary>
+        public static void Press(Control dialog, string text) {
+            Find<Button>(dialog, b => b.Text == text).PerformClick();
+        }
+
+        public static T Find<T>(Control parent, Func<T, bool> match) where T : Control {
+            foreach (Control c in parent.Controls) {
+                T t = c as T;
+                if (t != null && match(t))
+                    return t;
+                t = Find(c, match);
+                if (t != null)
+                    return t;
+            }
+            return null;
+        }
+
         public static void Menu(Form1 form, string handler, object sender = null) {
             Call(form, handler, sender, EventArgs.Empty);
         }
