@@ -3843,15 +3843,14 @@ namespace e_NoteBook
 			// コントロールキー
 			if(Control.ModifierKeys == Keys.Control)
 			{
-				e.Handled = true;
+				// Not only Handled: Ctrl+M is a Return, which Mono would type into the heading. Mono
+				// keeps the suppression from the Ctrl key's own KeyDown, so it holds under a message box.
+				e.SuppressKeyPress = true;
 
 				if(e.KeyCode == Keys.B)
 					toolBarBackup_ClickSub();
 				else if(e.KeyCode == Keys.M)
-				{
-					e.SuppressKeyPress = true;	// Ctrl+M is a Return: Mono would type it into the heading
 					toolBarMru_ClickSub();
-				}
 				else if(e.KeyCode == Keys.N)
 					toolBarFileNew_ClickSub();
 				else if(e.KeyCode == Keys.O)
