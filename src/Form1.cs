@@ -2793,7 +2793,8 @@ namespace e_NoteBook
 			// font in place.
 			fd.MaxSize			= 16;
 			fd.Font				= m_ar.m_printFont;
-			fd.ShowDialog();
+			if(fd.ShowDialog() != DialogResult.OK)
+				return;
 
 			m_ar.m_printFont	= fd.Font;
 		}

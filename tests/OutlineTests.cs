@@ -142,8 +142,10 @@ namespace NoteBook.Tests {
             }
         }
 
-        [Fact]
-        public void TheScreenFontChosenIsTakenOnOkOnly() {
+        [Theory]
+        [InlineData("toolBarFont_ClickSub", "m_font")]
+        [InlineData("menuItemPrintFont_Click", "m_printFont")]
+        public void TheScreenAndPrintFontsChosenAreTakenOnOkOnly(string handler, string field) {
             string button = "Cancel", current = null, chosen = null;
             using (Modals m = new Modals(DialogResult.OK, delegate(Form dialog) {
                 ListBox names = Find<ListBox>(dialog, l => l.Items.Contains(current));
@@ -152,14 +154,16 @@ namespace NoteBook.Tests {
                 Press(dialog, button);
             })) {
                 Form1 f = Start("");
-                Font before = Ar(f).m_font;
+                Font before = Get<Font>(Ar(f), field);
                 current = before.Name;
-                Call(f, "toolBarFont_ClickSub");
-                Assert.Same(before, Ar(f).m_font);
+                object[] args = handler.EndsWith("Sub") ? new object[0] : new object[] { null, EventArgs.Empty };
+                Call(f, handler, args);
+                Assert.Same(before, Get<Font>(Ar(f), field));
                 button = "OK";
-                Call(f, "toolBarFont_ClickSub");
-                Assert.Equal(chosen, Ar(f).m_font.Name);
-                Assert.Same(Ar(f).m_font, Get<RichTextBox>(f, "m_txText").Font);
+                Call(f, handler, args);
+                Assert.Equal(chosen, Get<Font>(Ar(f), field).Name);
+                if (field == "m_font")
+                    Assert.Same(Ar(f).m_font, Get<RichTextBox>(f, "m_txText").Font);
                 Assert.Empty(m.m_texts);
             }
         }
