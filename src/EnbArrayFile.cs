@@ -176,7 +176,7 @@ namespace e_NoteBook {
                 return false;
             }
             // ここから正常な処理 **************************
-            FileStream fsFileLock;
+            FileStream fsFileLock = null;
             try {
                 if (File.Exists(sFileName)) {
                     BackupCopy(sFileName);
@@ -193,6 +193,15 @@ namespace e_NoteBook {
             }
             catch (Exception e) {
                 MessageBox.Show(e.Message, dCaption);
+                // Closing flushes what the failed write left buffered and fails the same way, but
+                // it releases the file all the same.
+                try {
+                    if (fsFileLock != null) {
+                        fsFileLock.Close();
+                    }
+                }
+                catch (IOException) {
+                }
                 return false;
             }
             // The new stream becomes the lock and the old one is closed, because the names differ.
@@ -311,7 +320,8 @@ namespace e_NoteBook {
         }
         /// <summary>
         /// Writes the current contents directly to a ".$nb" path, then marks it read-only. Unlike
-        /// the lock stream, this writer is closed.
+        /// the lock stream, this writer is closed. A read-only copy already at that path is
+        /// overwritten, as BackupCopy does.
         /// </summary>
         public bool BackupFile(string sFileName) {
             string dCaption = "バックアップファイル";
@@ -320,9 +330,13 @@ namespace e_NoteBook {
                                 dCaption);
                 return false;
             }
+            FileStream fsFileBackup = null;
             try {
                 string sFileContents = FileString();
-                FileStream fsFileBackup
+                if (File.Exists(sFileName)) {
+                    File.SetAttributes(sFileName, FileAttributes.Normal);
+                }
+                fsFileBackup
                     = new FileStream(sFileName, FileMode.Create, FileAccess.Write,
                                      FileShare.None);
                 StreamWriter sw
@@ -336,6 +350,14 @@ namespace e_NoteBook {
                 MessageBox.Show(e.Message, dCaption);
                 MessageBox.Show(Path.GetFileName(sFileName) + "はバックアップできませんでした。",
                                 dCaption);
+                // As in NameFile, closing after a failed write fails again but releases the file.
+                try {
+                    if (fsFileBackup != null) {
+                        fsFileBackup.Close();
+                    }
+                }
+                catch (IOException) {
+                }
                 return false;
             }
             return true;

@@ -102,6 +102,9 @@ namespace e_NoteBook {
             m_arrayToPrint.GoToHomePosition();
             m_overflowText = null;
             m_pageNumber = 0;
+            // Each pass starts with no chapter title, so no title from an earlier pass or from a
+            // contents line reaches its header.
+            m_headerTitle = "";
             ev.HasMorePages = true;
         }
 
@@ -349,6 +352,7 @@ namespace e_NoteBook {
                     cGrfx.DrawString(sText, m_font, Brushes.Black, rcfDraw, cTabFormatPrint);
                 }
             }
+            cTabFormatPrint.Dispose();
             if (nChars < text.Length) {
                 m_overflowText = text.Substring(nChars);
             }
@@ -409,6 +413,7 @@ namespace e_NoteBook {
                     sLeft = m_contentSpace + sCrt + sTtl + sLeader + Convert.ToString(m_pageNumber);
                 }
                 m_contentArray.Add(Convert.ToString(nIndent) + " " + sLeft);
+                cTabFormat.Dispose();
             }
             if ((nCount == m_headerLines) && (!m_bHeaderPrinted)) {
                 string sModeHeaderTitle = "";
@@ -473,6 +478,7 @@ namespace e_NoteBook {
                 cGrfx.DrawLine(Pens.Black, new PointF(rcfDraw.Left, rcfDraw.Top),
                                new PointF(rcfDraw.Right, rcfDraw.Top));
             }
+            cTabFormat.Dispose();
         }
         /// <summary>
         /// The font shrinks with depth; indent 6 and above share the smallest bold font.
@@ -510,6 +516,7 @@ namespace e_NoteBook {
             if (m_bAllowPrint) {
                 cGrfx.DrawString(text, cTitleFont, Brushes.Black, rcLayout, cTabFormat);
             }
+            cTabFormat.Dispose();
         }
     }
 }

@@ -2665,6 +2665,7 @@ namespace e_NoteBook
 
 			// 選択を解除する
 			if(e.Button == MouseButtons.Right		||
+				e.Button == MouseButtons.Middle		||
 				Control.ModifierKeys == Keys.Control	||
 				Control.ModifierKeys == Keys.Shift)
 				return;
@@ -2801,6 +2802,7 @@ namespace e_NoteBook
 
 		private void menuItemPrintFile_Click(object sender, System.EventArgs e)
 		{
+			StreamWriter w	= null;
 			try
 			{
 				SaveFileDialog fileDialog	= new SaveFileDialog();
@@ -2813,7 +2815,7 @@ namespace e_NoteBook
 				if(fileDialog.ShowDialog() == DialogResult.OK)
 				{
 					// The export is written in Shift_JIS and replaces any existing file.
-					StreamWriter w	= new StreamWriter(fileDialog.FileName, false, Encoding.GetEncoding("Shift_JIS"));
+					w	= new StreamWriter(fileDialog.FileName, false, Encoding.GetEncoding("Shift_JIS"));
 
 					// 目次（選択範囲の印刷で目次を印刷しない設定なら出力しない）
 					if( ! m_ar.IsSelected() || ! m_ar.m_bNoPrintContentsOption)
@@ -2839,6 +2841,15 @@ namespace e_NoteBook
 			catch(Exception ex)
 			{
 				MessageBox.Show("ファイルへ出力でエラーが発生しました。" + ex.Message);
+				// Closing after a failed write fails again but releases the file.
+				try
+				{
+					if(w != null)
+						w.Close();
+				}
+				catch(IOException)
+				{
+				}
 			}
 		}
 

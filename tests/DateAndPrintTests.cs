@@ -84,6 +84,25 @@ namespace NoteBook.Tests {
                 document.PrintController = preview;
                 document.Print();
                 Assert.Equal(2, preview.GetPreviewPageInfo().Length);
+
+                // Selected items that start below a chapter: the first text page takes its header
+                // title from no earlier pass, nor from the contents line of the later chapter.
+                ar.m_bPrintBunsyoOption = false;
+                for (int i = 0; i <= ar.GetUpperBound(); i++)
+                    if (ar.IsBeginPrefix(i) && (ar.GetAt(i).EndsWith("節") || ar.GetAt(i).EndsWith("章2")))
+                        ar.SetFlag(i, 8, '1');
+                ar.ArToPrintArray(false);
+                document = new EnbTextPrintDocument(ar.m_fileName, ar.m_printArray, ar.m_printFont,
+                                                    true, false, false);
+                document.PrintController = new PreviewPrintController();
+                string header = null;
+                document.PrintPage += delegate {
+                    if (Get<EnbPrintStringArray>(document, "m_arrayToPrint") == ar.m_printArray
+                        && Get<int>(document, "m_pageNumber") == 0)
+                        header = Get<string>(document, "m_headerTitle");
+                };
+                document.Print();
+                Assert.Equal("", header);
                 Assert.Empty(m.m_texts);
             }
         }
