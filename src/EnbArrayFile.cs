@@ -193,15 +193,7 @@ namespace e_NoteBook {
             }
             catch (Exception e) {
                 MessageBox.Show(e.Message, dCaption);
-                // Closing flushes what the failed write left buffered and fails the same way, but
-                // it releases the file all the same.
-                try {
-                    if (fsFileLock != null) {
-                        fsFileLock.Close();
-                    }
-                }
-                catch (IOException) {
-                }
+                CloseAfterFailedWrite(fsFileLock);
                 return false;
             }
             // The new stream becomes the lock and the old one is closed, because the names differ.
@@ -350,17 +342,23 @@ namespace e_NoteBook {
                 MessageBox.Show(e.Message, dCaption);
                 MessageBox.Show(Path.GetFileName(sFileName) + "はバックアップできませんでした。",
                                 dCaption);
-                // As in NameFile, closing after a failed write fails again but releases the file.
-                try {
-                    if (fsFileBackup != null) {
-                        fsFileBackup.Close();
-                    }
-                }
-                catch (IOException) {
-                }
+                CloseAfterFailedWrite(fsFileBackup);
                 return false;
             }
             return true;
+        }
+        /// <summary>
+        /// Closing flushes what the failed write left buffered and fails the same way, but it
+        /// releases the file all the same.
+        /// </summary>
+        public static void CloseAfterFailedWrite(IDisposable stream) {
+            try {
+                if (stream != null) {
+                    stream.Dispose();
+                }
+            }
+            catch (IOException) {
+            }
         }
     }
 }

@@ -2841,15 +2841,7 @@ namespace e_NoteBook
 			catch(Exception ex)
 			{
 				MessageBox.Show("ファイルへ出力でエラーが発生しました。" + ex.Message);
-				// Closing after a failed write fails again but releases the file.
-				try
-				{
-					if(w != null)
-						w.Close();
-				}
-				catch(IOException)
-				{
-				}
+				EnbArrayFile.CloseAfterFailedWrite(w);
 			}
 		}
 
