@@ -16,7 +16,7 @@ namespace e_NoteBook {
         /// m_arIndex into every slot.
         /// </summary>
         public EnbArrayVariables() {
-            for (int i = 0; i <= 99; i++)
+            for (int i = 0; i <= m_maxTxLineUb; i++)
                 m_lineInfo[i] = new EnbLineInfo();
             this.Initialize();
         }
@@ -29,7 +29,7 @@ namespace e_NoteBook {
             m_txIndex = -1;
             m_arIndexSave = -1;
             m_arTextSave = "";
-            for (int i = 0; i <= 99; i++)
+            for (int i = 0; i <= m_maxTxLineUb; i++)
                 m_lineInfo[i].m_arIndex = -1;
             m_findRichTextBox.Visible = false;
         }
@@ -49,26 +49,26 @@ namespace e_NoteBook {
         public int m_split = 0;
         /// <summary>
         /// Returns an empty string unless the button option is on, so printed lines get no marker
-        /// by default. Any flag other than '1' to '4' prints as the default marker.
+        /// by default. Any other status prints as the none marker.
         /// </summary>
         private String StatusButton(char flag) {
             if (m_bPrintButtonOption == false)return "";
-            else if (flag == '1') return "◎";
-            else if (flag == '2') return "×";
-            else if (flag == '3') return "！";
-            else if (flag == '4') return "？";
-            else return "○";
+            else if (flag == m_statusFlagComplete) return m_completeButton;
+            else if (flag == m_statusFlagCancel) return m_cancelButton;
+            else if (flag == m_statusFlagEmergency) return m_emergencyButton;
+            else if (flag == m_statusFlagQuestion) return m_questionButton;
+            else return m_noneButton;
         }
         public bool IsSelected() {
             int ub = this.GetUpperBound();
             for (int i = 0; i <= ub; i++)
-                if (IsBeginPrefix(i) && IsFlag(i, 8, '1'))
+                if (IsBeginPrefix(i) && IsFlag(i, m_selectFlagIndex, m_selectFlagSelect))
                     return true;
             return false;
         }
         /// <summary>
         /// Copies each selected entry together with its whole subtree. Copying starts at a begin
-        /// line with flag 8 set to '1' and stops when its matching end delimiter brings the depth
+        /// line whose select flag is set and stops when its matching end delimiter brings the depth
         /// back to zero.
         /// </summary>
         private void CopySelected(EnbArray ar) {
@@ -77,7 +77,7 @@ namespace e_NoteBook {
             int ub = this.GetUpperBound();
             for (int i = 0; i <= ub; i++) {
                 if (bCopy == false) {
-                    if (IsBeginPrefix(i) && IsFlag(i, 8, '1'))
+                    if (IsBeginPrefix(i) && IsFlag(i, m_selectFlagIndex, m_selectFlagSelect))
                         bCopy = true;
                     else
                         continue;
@@ -144,7 +144,7 @@ namespace e_NoteBook {
                     // Only begin lines reset bPrintThis, so the decision for an entry holds for
                     // every line up to the next begin line.
                     if (bPrintSelectedOnly) {
-                        if (ar.IsFlag(i, 8, '1'))
+                        if (ar.IsFlag(i, m_selectFlagIndex, m_selectFlagSelect))
                             bPrintThis = true;
                         else
                             bPrintThis = false;
@@ -152,12 +152,12 @@ namespace e_NoteBook {
                     nSerial[nLevel]++;
                     // The entry text starts at character 13, after the prefix that carries the
                     // flags.
-                    string s = ar.GetAt(i).Substring(13);
+                    string s = ar.GetAt(i).Substring(m_textBeginIndex);
                     // Replacing CRLF with LF and then LF back with CRLF turns bare LF line ends
                     // into CRLF without doubling the existing ones.
                     s = s.Replace(m_crlf, "\n");
                     s = s.Replace("\n", m_crlf);
-                    string sTmp = StatusButton(ar.GetAt(i)[7]);
+                    string sButton = StatusButton(ar.GetAt(i)[m_statusFlagIndex]);
                     string sNumber = "";
                     int j;
                     if (m_bPrintNumberOption) {
@@ -181,14 +181,14 @@ namespace e_NoteBook {
                     if (bContent) {
                         if (k >= 0)
                             s = s.Substring(0, k);
-                        string ss = new string(' ', nLevel * 5);
+                        string sIndent = new string(' ', nLevel * 5);
                         if (bPrintThis)
-                            m_printArray.Add(nLevel + " " + ss + sTmp + sNumber + s);
+                            m_printArray.Add(nLevel + " " + sIndent + sButton + sNumber + s);
                     } else {
                         if (k >= 0)
                             s = s.Substring(0, k) + m_crlf + s.Substring(k);
                         if (bPrintThis)
-                            m_printArray.Add(nLevel + " \r\n" + sTmp + sNumber + s);
+                            m_printArray.Add(nLevel + " \r\n" + sButton + sNumber + s);
                     }
                     nLevel++;
                     // The counter for the next level restarts at zero, so the first child is
@@ -215,32 +215,32 @@ namespace e_NoteBook {
         public String m_arTextSave;
         
         /// <summary>
-        /// First pass: flag 9 is set to '1' on entries whose text matches and to '/' on the others.
-        /// The hidden RichTextBox lets Find apply the same RichTextBoxFinds options the editor
-        /// uses.
+        /// First pass: the find flag is set to found on entries whose text matches and to not
+        /// found on the others. The hidden RichTextBox lets Find apply the same RichTextBoxFinds
+        /// options the editor uses.
         /// </summary>
         public void FindTree(string sText, RichTextBoxFinds c) {
             int ub = this.GetUpperBound();
             for (int i = 0; i <= ub; i++) {
                 if (IsBeginPrefix(i)) {
-                    m_findRichTextBox.Text = GetAt(i).Substring(13);
+                    m_findRichTextBox.Text = GetAt(i).Substring(m_textBeginIndex);
                     if (m_findRichTextBox.Find(sText, 0, c) >= 0)
-                        SetFlag(i, 9, '1');
+                        SetFlag(i, m_findFlagIndex, m_findFlagFound);
                     else
-                        SetFlag(i, 9, '/');
+                        SetFlag(i, m_findFlagIndex, m_findFlagNotFound);
                 }
             }
-            // Second pass: for every entry that has children, flag 6 becomes '1' when any
-            // descendant matches and '0' otherwise. The scan stops when the subtree closes.
+            // Second pass: for every entry that has children, the open flag is set when any
+            // descendant matches and cleared otherwise. The scan stops when the subtree closes.
             for (int i = 0; i < ub; i++) {
                 if (IsBeginPrefix(i) && IsBeginPrefix(i + 1)) {
-                    SetFlag(i, 6, '0');
+                    SetFlag(i, m_openFlagIndex, m_openFlagClose);
                     int nLevel = 1;
                     for (int j = (i + 1); j <= ub; j++) {
                         if (IsBeginPrefix(j)) {
                             nLevel++;
-                            if (IsFlag(j, 9, '1')) {
-                                SetFlag(i, 6, '1');
+                            if (IsFlag(j, m_findFlagIndex, m_findFlagFound)) {
+                                SetFlag(i, m_openFlagIndex, m_openFlagOpen);
                                 break;
                             }
                         } else if (IsEndDelimiter(j)) {
@@ -277,13 +277,13 @@ namespace e_NoteBook {
         }
         public DateTime m_lastKeyDown = DateTime.Now;
         public TimeSpan m_keyDelay = new TimeSpan(0, 0, 0, 0, 10);
-        public EnbLineInfo[] m_lineInfo = new EnbLineInfo[100];
+        public EnbLineInfo[] m_lineInfo = new EnbLineInfo[m_maxTxLineUb + 1];
         public int m_txLineUbSave = 0;
         public bool m_bInitializeScrollBar = true;
         public EnbFind m_find = new EnbFind();
         /// <summary>
         /// Maps the visible rows, starting at outline row aStartIndex, to array indexes. Children
-        /// of an entry that has children and flag 6 not set to '1' are skipped through nOmitLevel,
+        /// of an entry that has children and its open flag not set are skipped through nOmitLevel,
         /// so those rows do not use screen lines.
         /// </summary>
         public void UpdateLineInfo(int aStartIndex) {
@@ -304,7 +304,7 @@ namespace e_NoteBook {
                         else {
                             nArLine++;
                             bool bHasChild;
-                            if (IsBeginPrefix(i + 1) && !IsFlag(i, 6, '1'))
+                            if (IsBeginPrefix(i + 1) && !IsFlag(i, m_openFlagIndex, m_openFlagOpen))
                                 bHasChild = true;
                             else
                                 bHasChild = false;
@@ -317,7 +317,7 @@ namespace e_NoteBook {
                                 m_lineInfo[ln].m_arIndex = i;
                                 m_lineInfo[ln].m_indent = nLevel;
                                 m_lineInfo[ln].m_status = Convert.ToChar(
-                                    GetAt(i).Substring(7, 1));
+                                    GetAt(i).Substring(m_statusFlagIndex, 1));
                                 if (bHasChild)
                                     m_lineInfo[ln].m_green = true;
                                 else
@@ -339,7 +339,7 @@ namespace e_NoteBook {
             }
         }
         /// <summary>
-        /// Walks the subtree that follows index and sets flag 6 to '0' on begin lines reached at
+        /// Walks the subtree that follows index and clears the open flag on begin lines reached at
         /// depth zero. It returns at the first unmatched end delimiter.
         /// </summary>
         public void CloseForward(int index) {
@@ -348,7 +348,7 @@ namespace e_NoteBook {
             for (int i = index + 1; i <= ub; i++) {
                 if (IsBeginPrefix(i)) {
                     if (nLevel == 0)
-                        SetFlag(i, 6, '0');
+                        SetFlag(i, m_openFlagIndex, m_openFlagClose);
                     nLevel++;
                 }
                 else if (IsEndDelimiter(i))
