@@ -131,8 +131,8 @@ namespace e_NoteBook
 		private System.Windows.Forms.VScrollBar vScrollBar1	= new System.Windows.Forms.VScrollBar();
 		private System.Windows.Forms.Panel panel3			= new System.Windows.Forms.Panel();
 
-		private System.Windows.Forms.Label[] m_btOpen		= new System.Windows.Forms.Label[100];
-		private System.Windows.Forms.Label[] m_lbLine		= new System.Windows.Forms.Label[100];
+		private System.Windows.Forms.Label[] m_btOpen		= new System.Windows.Forms.Label[Ar.m_maxTxLineUb+1];
+		private System.Windows.Forms.Label[] m_lbLine		= new System.Windows.Forms.Label[Ar.m_maxTxLineUb+1];
 		private System.Windows.Forms.MonthCalendar monthCalendar1;
 		
 		private System.EventHandler				m_txText_TextChangedEventHandler;
@@ -1091,13 +1091,13 @@ namespace e_NoteBook
 
 			// OpenFileDialog
 			openFileDialog1 = new OpenFileDialog();
-			openFileDialog1.Filter = "ファイル(*.enb)|*.enb|バックアップファイル(*.$nb)|*.$nb||";
+			openFileDialog1.Filter = Ar.m_filter;
 			openFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
 			// SaveFileDialog
 			saveFileDialog1 = new SaveFileDialog();
-			saveFileDialog1.DefaultExt = "enb";
-			saveFileDialog1.Filter = "ファイル(*.enb)|*.enb|バックアップファイル(*.$nb)|*.$nb||";
+			saveFileDialog1.DefaultExt = Ar.m_defaultExt;
+			saveFileDialog1.Filter = Ar.m_filter;
 			saveFileDialog1.InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 
 			// OpenFileDialog
@@ -1181,7 +1181,7 @@ namespace e_NoteBook
 			monthCalendar1.Visible		= false;
 
 			// m_btOpenと m_lbLine
-			for(int i=0;	i<=99;	i++)
+			for(int i=0;	i<=Ar.m_maxTxLineUb;	i++)
 			{
 				// new
 				m_btOpen[i]		= new Label();
@@ -1285,8 +1285,8 @@ namespace e_NoteBook
 
 				// スクロールバーを実情に合わせる
 				m_ar.m_txLineUb	= m_r.Height / m_ar.m_h - 1;
-				if(m_ar.m_txLineUb > 99)
-					m_ar.m_txLineUb	= 99;
+				if(m_ar.m_txLineUb > Ar.m_maxTxLineUb)
+					m_ar.m_txLineUb	= Ar.m_maxTxLineUb;
 				int nArLines		= m_ar.GetArActiveLines();
 				int n				= m_ar.m_txLineUb + 1;
 				// Blank lines are appended so that every visible row maps to an array item.
@@ -1380,27 +1380,27 @@ namespace e_NoteBook
 
 					// ステータス設定
 					char status	= m_ar.m_lineInfo[i].m_status;
-					// Status characters '1' to '4' select images 8 to 11. Any other character,
-					// including '0', uses image 12.
-					if(status == '1')
-						m_btOpen[i].Image	= imageListButton.Images[8];
-					else if(status == '2')
-						m_btOpen[i].Image	= imageListButton.Images[9];
-					else if(status == '3')
-						m_btOpen[i].Image	= imageListButton.Images[10];
-					else if(status == '4')
-						m_btOpen[i].Image	= imageListButton.Images[11];
+					// Complete, cancel, emergency and question have their own images. Any other
+					// status character, including none, uses the None image.
+					if(status == Ar.m_statusFlagComplete)
+						m_btOpen[i].Image	= imageListButton.Images[(int)Ar.m_buttonImageEnum.Complete];
+					else if(status == Ar.m_statusFlagCancel)
+						m_btOpen[i].Image	= imageListButton.Images[(int)Ar.m_buttonImageEnum.Cancel];
+					else if(status == Ar.m_statusFlagEmergency)
+						m_btOpen[i].Image	= imageListButton.Images[(int)Ar.m_buttonImageEnum.Emergency];
+					else if(status == Ar.m_statusFlagQuestion)
+						m_btOpen[i].Image	= imageListButton.Images[(int)Ar.m_buttonImageEnum.Question];
 					else
-						m_btOpen[i].Image	= imageListButton.Images[12];
+						m_btOpen[i].Image	= imageListButton.Images[(int)Ar.m_buttonImageEnum.None];
 
 					// ButtonPressFlag 
-					if(m_ar.IsFlag(arIndex, 9, '1'))
+					if(m_ar.IsFlag(arIndex, Ar.m_findFlagIndex, Ar.m_findFlagFound))
 					{
 						m_btOpen[i].BackColor	= Color.Red;
 						m_lbLine[i].BackColor	= Color.Pink;
 					}
 					// SelectFlag
-					else if(m_ar.IsFlag(arIndex, 8, '1'))
+					else if(m_ar.IsFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 					{
 						m_btOpen[i].BackColor= SystemColors.Highlight;
 						m_lbLine[i].BackColor= Color.LightBlue;
@@ -1457,7 +1457,7 @@ namespace e_NoteBook
 				// 前回より行数が減ったので不要になったコントロールを見えなくする
 				if(m_ar.m_txLineUb != m_ar.m_txLineUbSave)
 				{
-					for(int i=m_ar.m_txLineUb+1; i<=99; i++)
+					for(int i=m_ar.m_txLineUb+1; i<=Ar.m_maxTxLineUb; i++)
 					{
 						m_btOpen[i].SuspendLayout();
 						m_btOpen[i].Width	= 0;
@@ -1483,9 +1483,9 @@ namespace e_NoteBook
 
 				// txLineの色を設定する
  
-				if(m_ar.IsFlag(m_ar.m_lineInfo[m_ar.m_txIndex].m_arIndex, 9, '1'))
+				if(m_ar.IsFlag(m_ar.m_lineInfo[m_ar.m_txIndex].m_arIndex, Ar.m_findFlagIndex, Ar.m_findFlagFound))
 					m_txLine.BackColor		= Color.HotPink;
-				else if(m_ar.IsFlag(m_ar.m_lineInfo[m_ar.m_txIndex].m_arIndex, 8, '1'))
+				else if(m_ar.IsFlag(m_ar.m_lineInfo[m_ar.m_txIndex].m_arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 					m_txLine.BackColor		= SystemColors.InactiveCaption;
 				else
 					m_txLine.BackColor		= SystemColors.InactiveBorder;
@@ -2247,7 +2247,7 @@ namespace e_NoteBook
 				menuItemBtOpenRedo.Enabled	= false;
 
 			// cut, copy, delete
-			if(m_ar.IsFlag(arIndex, 8, '1'))
+			if(m_ar.IsFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 			{
 				menuItemBtOpenCopy.Enabled		= true;
 				menuItemBtOpenCut.Enabled		= true;
@@ -2324,7 +2324,7 @@ namespace e_NoteBook
 	
 			// Cut, copy and delete act only when the clicked button is selected. Delete is a cut
 			// that skips the clipboard, and undo is recorded only for the removing cases.
-			if(m_ar.IsFlag(arIndex, 8, '1'))
+			if(m_ar.IsFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 			{
 				// カットならアンドゥ
 				if(bCut)
@@ -2396,7 +2396,7 @@ namespace e_NoteBook
 				return;
 
 			// arIndexが表す項目に位開始のマークをセットする
-			m_ar.SetFlag(arIndex, 6, '1');
+			m_ar.SetFlag(arIndex, Ar.m_openFlagIndex, Ar.m_openFlagOpen);
 
 			// arIndex + 1 の前に、空白の項目を挿入する
 			m_ar.InsertBlankLine(arIndex + 1);
@@ -2412,7 +2412,7 @@ namespace e_NoteBook
 			// own end marker so it becomes a sibling.
 			if(m_ar.IsEndDelimiter(nArIndex+1))
 				m_ar.InsertBlankLine(nArIndex+2);
-			else if(m_ar.IsFlag(nArIndex, 6, '1'))
+			else if(m_ar.IsFlag(nArIndex, Ar.m_openFlagIndex, Ar.m_openFlagOpen))
 				m_ar.InsertBlankLine(nArIndex+1);
 			else
 				m_ar.InsertBlankLine(m_ar.MyEndDelimiterIndex(nArIndex)+1);
@@ -2433,27 +2433,27 @@ namespace e_NoteBook
 
 		private void menuItemBtOpenComplete_Click(object sender, System.EventArgs e)
 		{
-			SetStatusFlag('1');
+			SetStatusFlag(Ar.m_statusFlagComplete);
 		}
 
 		private void menuItemBtOpenCancel_Click(object sender, System.EventArgs e)
 		{
-			SetStatusFlag('2');
+			SetStatusFlag(Ar.m_statusFlagCancel);
 		}
 
 		private void menuItemBtOpenEmergency_Click(object sender, System.EventArgs e)
 		{
-			SetStatusFlag('3');
+			SetStatusFlag(Ar.m_statusFlagEmergency);
 		}
 
 		private void menuItemBtOpenQuestion_Click(object sender, System.EventArgs e)
 		{
-			SetStatusFlag('4');
+			SetStatusFlag(Ar.m_statusFlagQuestion);
 		}
 
 		private void menuItemBtOpenNone_Click(object sender, System.EventArgs e)
 		{
-			SetStatusFlag('0');
+			SetStatusFlag(Ar.m_statusFlagNone);
 		}
 
 		private void menuItemBtOpenClear_Click(object sender, System.EventArgs e)
@@ -2476,7 +2476,7 @@ namespace e_NoteBook
 					m_ar.m_undo.Insert(m_ar);
 
 					// ステータスを設定する
-					m_ar.SetFlag(arIndex, 7, c);
+					m_ar.SetFlag(arIndex, Ar.m_statusFlagIndex, c);
 				}
 			}
 
@@ -2501,7 +2501,7 @@ namespace e_NoteBook
 				if(m_ar.IsEndDelimiter(arIndex+1))
 				{
 					m_ar.m_undo.Insert(m_ar);
-					m_ar.SetFlag(arIndex, 7, '0');
+					m_ar.SetFlag(arIndex, Ar.m_statusFlagIndex, Ar.m_statusFlagNone);
 				}
 				// すべてクリアする
 				else if(MessageBox.Show("この項目のすべての子や孫の標識を「進行中」に戻します。この機能を使うとチェックリストなどを使用前の状態に戻して再利用できます。使用済みのチェックリストなどの結果を残しておきたいときはコピーしたものをお使いください。\r\n\r\nこの項目のすべての子や孫の標識を「進行中」に戻します。よろしいですね？", "再利用：すべての子や孫の標識を「進行中」に戻す", MessageBoxButtons.YesNo, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button2) == DialogResult.Yes)
@@ -2568,12 +2568,12 @@ namespace e_NoteBook
 				Control.ModifierKeys == Keys.Control	||
 				Control.ModifierKeys == Keys.Shift)
 			{
-				if( ! m_ar.IsFlag(arIndex, 8, '1'))
+				if( ! m_ar.IsFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 					m_ar.SetSelectFlags(arIndex);
 			}
 			else
 			{
-				if( ! m_ar.IsFlag(arIndex, 8, '1'))
+				if( ! m_ar.IsFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 					m_ar.RemoveSelectFlags();
 
 				m_btOpen_MouseDownChangeOpenCloseSub(index);
@@ -2597,15 +2597,15 @@ namespace e_NoteBook
 				return;
 
 			// 開く、閉じるを決める
-			if(m_ar.IsFlag(arIndex, 6, '1'))
+			if(m_ar.IsFlag(arIndex, Ar.m_openFlagIndex, Ar.m_openFlagOpen))
 			{
 				// 閉じる
-				m_ar.SetFlag(arIndex, 6, '0');
+				m_ar.SetFlag(arIndex, Ar.m_openFlagIndex, Ar.m_openFlagClose);
 			}
 			else
 			{
 				// 開く
-				m_ar.SetFlag(arIndex, 6, '1');
+				m_ar.SetFlag(arIndex, Ar.m_openFlagIndex, Ar.m_openFlagOpen);
 
 				// With the option on, opening a parent closes the items that follow it.
 				if(m_ar.m_bCloseForwardOption  &&  m_ar.IsParent(arIndex))
@@ -2638,7 +2638,7 @@ namespace e_NoteBook
 			 */
 			if(m_ar.m_dragBoxFromMouseDown != Rectangle.Empty
 				&& ! m_ar.m_dragBoxFromMouseDown.Contains(e.X, e.Y))
-				if(m_ar.IsFlag(arIndex, 8, '1'))
+				if(m_ar.IsFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 				{
 					m_btOpen[index].DoDragDrop(m_btOpen[index].Text,
 						DragDropEffects.Copy | DragDropEffects.Move);
@@ -2686,14 +2686,14 @@ namespace e_NoteBook
 				return;
 
 			// 選択されたものにはセットしない
-			if(m_ar.IsFlag(arIndex, 8, '1'))
+			if(m_ar.IsFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagSelect))
 				return;
 
 			// UNDOを作る
 			m_ar.m_undo.Insert(m_ar);    
 
 			// 選択標識をセットする
-			m_ar.SetFlag(arIndex, 8, '2');
+			m_ar.SetFlag(arIndex, Ar.m_selectFlagIndex, Ar.m_selectFlagDrop);
 
 			// コピーする文字列を取り出す
 			string s		= m_ar.ArToString(true);
@@ -2703,12 +2703,12 @@ namespace e_NoteBook
 
 			for(int i=0; i<=ub; i++)
 			{
-				// The tag is cleared before pasting, so only one '2' ever exists. The error box
-				// below is reached only if the tagged item was not found after the cut.
-				if(m_ar.IsBeginPrefix(i)  &&  m_ar.IsFlag(i, 8, '2'))
+				// The tag is cleared before pasting, so only one drop flag ever exists. The error
+				// box below is reached only if the tagged item was not found after the cut.
+				if(m_ar.IsBeginPrefix(i)  &&  m_ar.IsFlag(i, Ar.m_selectFlagIndex, Ar.m_selectFlagDrop))
 				{
 					// 選択標識を解除する
-					m_ar.SetFlag(i, 8, '0');
+					m_ar.SetFlag(i, Ar.m_selectFlagIndex, Ar.m_selectFlagNotSelect);
 
 					// 貼り付ける
 					m_ar.Paste(i, s);
@@ -2807,7 +2807,7 @@ namespace e_NoteBook
 			{
 				SaveFileDialog fileDialog	= new SaveFileDialog();
 				fileDialog.Title			= "ファイルへ出力";
-				fileDialog.Filter			= "ファイルへ出力(*.txt)|*.txt||";
+				fileDialog.Filter			= Ar.m_printFilter;
 				fileDialog.InitialDirectory	= Environment.GetFolderPath(Environment.SpecialFolder.Personal);
 				string sFile	= System.IO.Path.GetFileNameWithoutExtension(m_ar.m_fileName);
 				fileDialog.FileName = sFile;
@@ -3477,7 +3477,7 @@ namespace e_NoteBook
 
 			// All 100 labels get the new font even when hidden. SetM_h then recomputes the row
 			// height used by every layout step.
-			for(int i=0; i<=99; i++)
+			for(int i=0; i<=Ar.m_maxTxLineUb; i++)
 				m_lbLine[i].Font	= m_ar.m_font;
 
 			m_ar.SetM_h();
@@ -3945,7 +3945,7 @@ namespace e_NoteBook
 
 				// arIndex-1 が n-Family-Prefix ならば、閉じる
 				if(arIndex > 0  &&  m_ar.IsBeginPrefix(arIndex-1))	// 本説明書も Document-end-mark でマーキング処理している。ltext メモ帳の本文書をマウスで開いたときのチグハグを解消するため、これにすべきだ
-					m_ar.SetFlag(arIndex-1, 6, '0');
+					m_ar.SetFlag(arIndex-1, Ar.m_openFlagIndex, Ar.m_openFlagClose);
 			}
 
 			// スクロールバー位置
@@ -3987,9 +3987,9 @@ namespace e_NoteBook
 				if(arIndex >= 0  &&  arIndex < m_ar.GetUpperBound())
 					if(m_ar.IsBeginPrefix(arIndex+1))
 					{
-						if( ! m_ar.IsFlag(arIndex, 6, '1'))
+						if( ! m_ar.IsFlag(arIndex, Ar.m_openFlagIndex, Ar.m_openFlagOpen))
 						{
-							m_ar.SetFlag(arIndex, 6, '1');
+							m_ar.SetFlag(arIndex, Ar.m_openFlagIndex, Ar.m_openFlagOpen);
 
 							if(m_ar.m_bCloseForwardOption)
 								m_ar.CloseForward(arIndex);
@@ -4053,7 +4053,7 @@ namespace e_NoteBook
 				else if(Control.ModifierKeys == Keys.Shift)
 				{
 					// arIndexが表す項目に位開始のマークをセットする
-					m_ar.SetFlag(arIndex, 6, '1');
+					m_ar.SetFlag(arIndex, Ar.m_openFlagIndex, Ar.m_openFlagOpen);
 
 					// arIndex + 1 の前に、空白の項目を挿入する
 					m_ar.InsertBlankLine(arIndex + 1);
