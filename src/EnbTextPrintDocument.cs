@@ -254,7 +254,7 @@ namespace e_NoteBook {
                   && ((sPtrLine = m_arrayToPrint.ReadLine(out nIndent)) != null)) {
                 // A leading line break is dropped at the top of a page so the page does not start
                 // with a blank row.
-                if (nUsedY == 2 && sPtrLine.StartsWith("\r\n")) {
+                if (nUsedY == m_headerLines && sPtrLine.StartsWith("\r\n")) {
                     sPtrLine = sPtrLine.Substring(2);
                 }
                 SaveTitle(ev, nUsedY, nIndent, sPtrLine);
@@ -384,11 +384,11 @@ namespace e_NoteBook {
                 Graphics cGrfx = ev.Graphics;
                 StringFormat cTabFormat = new StringFormat(m_tabFormat);
                 RectangleF rcLayout = new RectangleF(0, 0,
-                                                     (float)ev.MarginBounds.Width,
-                                                     (float)m_font.GetHeight(ev.Graphics));
-                string sCrt = new string(' ', nIndent * 5); //Indent
+                                                     ev.MarginBounds.Width,
+                                                     m_font.GetHeight(ev.Graphics));
+                string sIndent = new string(' ', nIndent * 5);
                 string sTtl = sTitle;
-                string sPgN = m_contentSpace + sCrt + "..." + Convert.ToString(m_pageNumber);
+                string sPgN = m_contentSpace + sIndent + "..." + Convert.ToString(m_pageNumber);
                 SizeF cSzL = cGrfx.MeasureString(sPgN, m_font, rcLayout.Size, cTabFormat);
                 SizeF cSzD = new SizeF(rcLayout.Width - cSzL.Width, rcLayout.Height);
                 // タイトルが長い場合は省略する ----------
@@ -401,7 +401,7 @@ namespace e_NoteBook {
                     sTtl = sTitle.Substring(0, nSpIdx);
                 }
                 // ---------------------------------
-                string sLeft = m_contentSpace + sCrt + sTtl + Convert.ToString(m_pageNumber);
+                string sLeft = m_contentSpace + sIndent + sTtl + Convert.ToString(m_pageNumber);
                 SizeF cSzRatio = cGrfx.MeasureString("..................................................",
                                                      m_font, rcLayout.Size, cTabFormat);
                 SizeF cSzDraw = cGrfx.MeasureString(sLeft, m_font, rcLayout.Size, cTabFormat);
@@ -410,7 +410,7 @@ namespace e_NoteBook {
                 int nLdrCn = (int)((rcLayout.Width - cSzDraw.Width) * 50 / cSzRatio.Width);
                 if (nLdrCn > 0) {
                     string sLeader = new string('.', nLdrCn);
-                    sLeft = m_contentSpace + sCrt + sTtl + sLeader + Convert.ToString(m_pageNumber);
+                    sLeft = m_contentSpace + sIndent + sTtl + sLeader + Convert.ToString(m_pageNumber);
                 }
                 m_contentArray.Add(Convert.ToString(nIndent) + " " + sLeft);
                 cTabFormat.Dispose();
@@ -458,7 +458,7 @@ namespace e_NoteBook {
             cTabFormat.FormatFlags |= StringFormatFlags.NoClip; // 一行の高さで切られないように
             RectangleF rcfDraw
                 = new RectangleF(ev.MarginBounds.Left, ev.MarginBounds.Top,
-                                 (float)ev.MarginBounds.Width, m_font.GetHeight(ev.Graphics));
+                                 ev.MarginBounds.Width, m_font.GetHeight(ev.Graphics));
             string sText = "";
             // Even pages put the page number on the left and odd pages put it on the right; a rule
             // is drawn under the header.
@@ -512,7 +512,7 @@ namespace e_NoteBook {
             cTabFormat.FormatFlags |= StringFormatFlags.NoClip; // 一行の高さで切られないように
             RectangleF rcLayout
                 = new RectangleF(ev.MarginBounds.Left, yStartPos,
-                                 (float)ev.MarginBounds.Width, cTitleFont.GetHeight(ev.Graphics));
+                                 ev.MarginBounds.Width, cTitleFont.GetHeight(ev.Graphics));
             if (m_bAllowPrint) {
                 cGrfx.DrawString(text, cTitleFont, Brushes.Black, rcLayout, cTabFormat);
             }
