@@ -1785,12 +1785,9 @@ namespace e_NoteBook
 						rkApp.SetValue(m_marginsRightKey,	storedPageSettings.Margins.Right);
 						rkApp.SetValue(m_marginsBottomKey,	storedPageSettings.Margins.Bottom);
 					}
-					int i			= m_ar.m_bPrintNumberOption	? 1 : 0;
-					rkApp.SetValue(m_numberOptionKey,	i);
-					i				= m_ar.m_bPrintButtonOption? 1 : 0;
-					rkApp.SetValue(m_buttonOptionKey,	i);
-					i				= m_ar.m_bPrintEnglishOption? 1 : 0;
-					rkApp.SetValue(m_englishOptionKey,	i);
+					rkApp.SetValue(m_numberOptionKey,	BoolToInt(m_ar.m_bPrintNumberOption));
+					rkApp.SetValue(m_buttonOptionKey,	BoolToInt(m_ar.m_bPrintButtonOption));
+					rkApp.SetValue(m_englishOptionKey,	BoolToInt(m_ar.m_bPrintEnglishOption));
 					rkApp.SetValue(m_printBunsyoOptionKey,	BoolToInt(m_ar.m_bPrintBunsyoOption));
 					rkApp.SetValue(m_noPrintContentsOptionKey,	BoolToInt(m_ar.m_bNoPrintContentsOption));
 					rkApp.SetValue(m_closeForwardOptionKey,	BoolToInt(m_ar.m_bCloseForwardOption));
@@ -3013,14 +3010,13 @@ namespace e_NoteBook
 				MessageBox.Show("目次にフォーカスを移してやり直してください。", "日記帳を貼り付け");
 			else
 			{
-				Form dialog	= new EnbNikki();
-				EnbNikki nikki	= (EnbNikki)dialog;
+				EnbNikki nikki	= new EnbNikki();
 
 				// 既定値は今年
 				nikki.numericUpDown1.Value	= System.DateTime.Now.Year;
 
 				// ダイアログ表示
-				if(dialog.ShowDialog() == DialogResult.OK)
+				if(nikki.ShowDialog() == DialogResult.OK)
 				{
 					// Years outside 1 to 9999 are refused before anything is inserted.
 					if(nikki.numericUpDown1.Value < 1  ||  nikki.numericUpDown1.Value > 9999)
@@ -3575,11 +3571,9 @@ namespace e_NoteBook
 				if(s == "")
 					s				= "無名";
 				string mess			= "ファイル " + s + " の内容は変更されています。変更を保存しますか？";
-				string caption		= m_productName;
-				MessageBoxButtons mbbYesNoCancel   = MessageBoxButtons.YesNoCancel;
 
 				// フォームを直接指定していおかないとタスクボタンを押されたとき Form1 が MessageBox の下に動いてしまう。
-				DialogResult dr		= MessageBox.Show(this, mess, caption, mbbYesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
+				DialogResult dr		= MessageBox.Show(this, mess, m_productName, MessageBoxButtons.YesNoCancel, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
 				if(dr == DialogResult.Yes)
 					return SaveIfFileName();
