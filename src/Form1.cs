@@ -1177,7 +1177,7 @@ namespace e_NoteBook
 			// with any stored values.
 			storedPageSettings.Margins = new Margins(100,100,100,100);
 
-			// m_EnbDateTime
+			// monthCalendar1
 			monthCalendar1.Visible		= false;
 
 			// m_btOpenと m_lbLine
